@@ -39,12 +39,11 @@ namespace EvreVex.Vcp.MessageService
         public virtual Task<(long TotalCount, IList<UserCrowdClusterInfo> Items)> GetClustersAsync(string? filter = null,
             int skipCount = 0, int maxResultCount = 10, string? sorting = null)
         {
-            // The total counts every registered cluster before the filter is applied, so it can
-            // exceed the number of matching items.
-            var totalCount = UserCrowdProviders.Count;
-            var items = UserCrowdProviders.Values.Select(x => x.clusterInfo)
+            var query = UserCrowdProviders.Values.Select(x => x.clusterInfo)
                 .AsQueryable()
-                .WhereIf(!string.IsNullOrWhiteSpace(filter), x => x.Name.Contains(filter))
+                .WhereIf(!string.IsNullOrWhiteSpace(filter), x => x.Name.Contains(filter));
+            var totalCount = query.Count();
+            var items = query
                 .OrderBy(x => x.Name)
                 .PageBy(skipCount, maxResultCount)
                 .ToList();

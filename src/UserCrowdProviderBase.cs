@@ -98,12 +98,10 @@ namespace EvreVex.Vcp.MessageService
         public virtual async Task<(long TotalCount, IList<IUserCrowd> Items)> GetListAsync(string? filter = null, int skipCount = 0,
             int maxResultCount = 10, string? sorting = "Name")
         {
-            var queryable = await GetQueryableAsync();
-            // The count is taken before the filter, so TotalCount covers every crowd rather than
-            // only the matches.
+            var queryable = (await GetQueryableAsync())
+                .WhereIf(!string.IsNullOrWhiteSpace(filter), x => x.Name.Contains(filter));
             var totalCount = await AsyncExecuter.LongCountAsync(queryable);
             var items = queryable
-                .WhereIf(!string.IsNullOrWhiteSpace(filter), x => x.Name.Contains(filter))
                 .OrderBy(x => x.Name)
                 .PageBy(skipCount, maxResultCount);
             var entities = await AsyncExecuter.ToListAsync(items);
