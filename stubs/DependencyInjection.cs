@@ -104,11 +104,9 @@ namespace Microsoft.Extensions.DependencyInjection
             return GetSingletonInstance<PreConfigureActionList<TOptions>>(services);
         }
 
-        public static IServiceCollection PreConfigure<TOptions>(this IServiceCollection services,
-            Action<TOptions> optionsAction)
+        public static void PreConfigure<TOptions>(this IServiceCollection services, Action<TOptions> optionsAction)
         {
             services.GetPreConfigureActions<TOptions>().Add(optionsAction);
-            return services;
         }
 
         public static IServiceCollection AddApplication<TStartupModule>(this IServiceCollection services)

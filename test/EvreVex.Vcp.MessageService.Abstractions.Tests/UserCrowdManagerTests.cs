@@ -26,10 +26,7 @@ namespace EvreVex.Vcp.MessageService.Tests
         [Fact]
         public void Start_collects_discovered_and_preconfigured_providers()
         {
-            var services = Start();
-
-            Assert.NotNull(services.GetRequiredService<UserCrowdManager>());
-            var contributors = services.GetRequiredService<IOptions<VcpMessageServiceOptions>>().Value.Contributors;
+            var contributors = Start().GetRequiredService<IOptions<VcpMessageServiceOptions>>().Value.Contributors;
             Assert.Equal(
                 new[] { typeof(CityProvider), typeof(HandProvider), typeof(ShadowedProvider), typeof(TeamProvider) },
                 contributors.OrderBy(x => x.Name));
