@@ -5,13 +5,14 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using EvreVex.Vcp.Notifications;
-using Verto.Vcp.Localization;
-using Verto.Vcp.Modularity;
+using Volo.Abp;
+using Volo.Abp.Localization;
+using Volo.Abp.Modularity;
 
 namespace EvreVex.Vcp.MessageService.Example
 {
     [DependsOn(typeof(VcpMessageServiceAbstractionsModule))]
-    public class ExampleModule : VcpModule
+    public class ExampleModule : AbpModule
     {
     }
 
@@ -66,9 +67,9 @@ namespace EvreVex.Vcp.MessageService.Example
     {
         public static async Task Main()
         {
-            var services = new ServiceCollection();
-            services.AddApplication<ExampleModule>();
-            using var serviceProvider = services.BuildServiceProvider();
+            using var application = await AbpApplicationFactory.CreateAsync<ExampleModule>(options => options.UseAutofac());
+            await application.InitializeAsync();
+            var serviceProvider = application.ServiceProvider;
             var manager = serviceProvider.GetRequiredService<UserCrowdManager>();
             var localizerFactory = serviceProvider.GetRequiredService<IStringLocalizerFactory>();
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using EvreVex.Vcp.Notifications;
-using Verto.Vcp.Localization;
+using Volo.Abp.Localization;
 
 namespace EvreVex.Vcp.MessageService
 {

@@ -1,4 +1,4 @@
-using Verto.Vcp.Localization;
+using Volo.Abp.Localization;
 
 namespace EvreVex.Vcp.MessageService
 {

@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using EvreVex.Vcp.Notifications;
-using Verto.Vcp.DependencyInjection;
-using Verto.Vcp.DynamicProxy;
-using Verto.Vcp.Uow;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.DynamicProxy;
+using Volo.Abp.Uow;
 
 namespace EvreVex.Vcp.MessageService
 {

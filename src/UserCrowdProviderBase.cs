@@ -7,10 +7,10 @@ using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using EvreVex.Vcp.Notifications;
-using Verto.Vcp;
-using Verto.Vcp.DependencyInjection;
-using Verto.Vcp.Linq;
-using Verto.Vcp.Localization;
+using Volo.Abp;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.Linq;
+using Volo.Abp.Localization;
 
 namespace EvreVex.Vcp.MessageService
 {
@@ -19,7 +19,7 @@ namespace EvreVex.Vcp.MessageService
         public abstract string Name { get; }
         public abstract ILocalizableString DisplayName { get; }
 
-        public IVcpLazyServiceProvider LazyServiceProvider { get; set; } = default!;
+        public IAbpLazyServiceProvider LazyServiceProvider { get; set; } = default!;
 
         /// <summary>
         /// Resolved anew on each access, unlike the lazily cached logger and localizer factories.
@@ -89,7 +89,7 @@ namespace EvreVex.Vcp.MessageService
             var localizer = StringLocalizerFactory.CreateDefaultOrNull();
             if (localizer == null)
             {
-                throw new VcpException("Set LocalizationResource or define the default localization resource type (by configuring the VcpLocalizationOptions.DefaultResourceType) to be able to use the L object!");
+                throw new AbpException("Set LocalizationResource or define the default localization resource type (by configuring the AbpLocalizationOptions.DefaultResourceType) to be able to use the L object!");
             }
 
             return localizer;

@@ -2,21 +2,21 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Extensions.DependencyInjection;
 using EvreVex.Vcp.Notifications;
-using Verto.Vcp.Localization;
-using Verto.Vcp.Modularity;
-using Verto.Vcp.ObjectExtending;
-using Verto.Vcp.Threading;
+using Volo.Abp.Localization;
+using Volo.Abp.Modularity;
+using Volo.Abp.ObjectExtending;
+using Volo.Abp.Threading;
 using IUserCrowdProvider = EvreVex.Vcp.MessageService.IUserCrowdProvider;
 
 namespace EvreVex.Vcp.MessageService
 {
     [DependsOn(
-        typeof(VcpThreadingModule),
-        typeof(VcpLocalizationModule),
+        typeof(AbpThreadingModule),
+        typeof(AbpLocalizationModule),
         typeof(VcpNotificationsCoreModule),
-        typeof(VcpObjectExtendingModule)
+        typeof(AbpObjectExtendingModule)
     )]
-    public class VcpMessageServiceAbstractionsModule: VcpModule
+    public class VcpMessageServiceAbstractionsModule: AbpModule
     {
         public override void PreConfigureServices(ServiceConfigurationContext context)
         {

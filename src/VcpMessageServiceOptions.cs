@@ -1,4 +1,4 @@
-using Verto.Vcp.Collections;
+using Volo.Abp.Collections;
 
 namespace EvreVex.Vcp.MessageService
 {

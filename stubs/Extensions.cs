@@ -1,86 +1,12 @@
-// Stand-in for the Verto.Vcp framework's type lists, collection and query extensions, query
-// executer and unit of work. The unit of work opens no transaction, as there is no database.
+// Stand-in for the framework's query executer and unit of work, which no registry here serves. The
+// unit of work opens no transaction, as there is no database.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Verto.Vcp.DependencyInjection;
+using Volo.Abp.DependencyInjection;
 
-namespace Verto.Vcp.Collections
-{
-    public interface ITypeList<TBaseType> : IList<Type>
-    {
-    }
-
-    public class TypeList<TBaseType> : Collection<Type>, ITypeList<TBaseType>
-    {
-        protected override void InsertItem(int index, Type item)
-        {
-            CheckType(item);
-            base.InsertItem(index, item);
-        }
-
-        protected override void SetItem(int index, Type item)
-        {
-            CheckType(item);
-            base.SetItem(index, item);
-        }
-
-        private static void CheckType(Type item)
-        {
-            if (!typeof(TBaseType).IsAssignableFrom(item))
-            {
-                throw new ArgumentException($"{item} is not a {typeof(TBaseType)}.", nameof(item));
-            }
-        }
-    }
-}
-
-namespace System.Collections.Generic
-{
-    public static class VcpCollectionExtensions
-    {
-        public static bool AddIfNotContains<T>(this ICollection<T> source, T item)
-        {
-            if (source.Contains(item))
-            {
-                return false;
-            }
-
-            source.Add(item);
-            return true;
-        }
-
-        public static void AddIfNotContains<T>(this ICollection<T> source, IEnumerable<T> items)
-        {
-            foreach (var item in items)
-            {
-                source.AddIfNotContains(item);
-            }
-        }
-    }
-}
-
-namespace System.Linq
-{
-    public static class VcpQueryableExtensions
-    {
-        public static IQueryable<T> WhereIf<T>(this IQueryable<T> query, bool condition,
-            Expression<Func<T, bool>> predicate)
-        {
-            return condition ? query.Where(predicate) : query;
-        }
-
-        public static IQueryable<T> PageBy<T>(this IQueryable<T> query, int skipCount, int maxResultCount)
-        {
-            return query.Skip(skipCount).Take(maxResultCount);
-        }
-    }
-}
-
-namespace Verto.Vcp.Linq
+namespace Volo.Abp.Linq
 {
     public interface IAsyncQueryableExecuter
     {
@@ -103,7 +29,7 @@ namespace Verto.Vcp.Linq
     }
 }
 
-namespace Verto.Vcp.Uow
+namespace Volo.Abp.Uow
 {
     public interface IUnitOfWork : IDisposable
     {

@@ -1,13 +1,13 @@
-// Stand-in for the Verto.Vcp framework's localization: Microsoft.Extensions.Localization with a
-// default resource type.
+// Stand-in for the framework's localization, which no registry here serves:
+// Microsoft.Extensions.Localization with a default resource type.
 using System;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Verto.Vcp.Modularity;
+using Volo.Abp.Modularity;
 
-namespace Verto.Vcp.Localization
+namespace Volo.Abp.Localization
 {
     public interface ILocalizableString
     {
@@ -41,33 +41,33 @@ namespace Verto.Vcp.Localization
     {
     }
 
-    public class VcpLocalizationOptions
+    public class AbpLocalizationOptions
     {
         public Type? DefaultResourceType { get; set; }
     }
 
-    public class VcpStringLocalizerFactory : ResourceManagerStringLocalizerFactory
+    public class AbpStringLocalizerFactory : ResourceManagerStringLocalizerFactory
     {
-        protected VcpLocalizationOptions VcpOptions { get; }
+        protected AbpLocalizationOptions AbpOptions { get; }
 
-        public VcpStringLocalizerFactory(IOptions<LocalizationOptions> localizationOptions,
-            ILoggerFactory loggerFactory, IOptions<VcpLocalizationOptions> vcpOptions)
+        public AbpStringLocalizerFactory(IOptions<LocalizationOptions> localizationOptions,
+            ILoggerFactory loggerFactory, IOptions<AbpLocalizationOptions> abpOptions)
             : base(localizationOptions, loggerFactory)
         {
-            VcpOptions = vcpOptions.Value;
+            AbpOptions = abpOptions.Value;
         }
 
         public virtual IStringLocalizer? CreateDefaultOrNull()
         {
-            return VcpOptions.DefaultResourceType == null ? null : Create(VcpOptions.DefaultResourceType);
+            return AbpOptions.DefaultResourceType == null ? null : Create(AbpOptions.DefaultResourceType);
         }
     }
 
-    public class VcpLocalizationModule : VcpModule
+    public class AbpLocalizationModule : AbpModule
     {
         public override void ConfigureServices(ServiceConfigurationContext context)
         {
-            context.Services.AddSingleton<IStringLocalizerFactory, VcpStringLocalizerFactory>();
+            context.Services.AddSingleton<IStringLocalizerFactory, AbpStringLocalizerFactory>();
             context.Services.AddLocalization();
         }
     }
@@ -75,11 +75,11 @@ namespace Verto.Vcp.Localization
 
 namespace Microsoft.Extensions.Localization
 {
-    public static class VcpStringLocalizerFactoryExtensions
+    public static class AbpStringLocalizerFactoryExtensions
     {
         public static IStringLocalizer? CreateDefaultOrNull(this IStringLocalizerFactory factory)
         {
-            return (factory as Verto.Vcp.Localization.VcpStringLocalizerFactory)?.CreateDefaultOrNull();
+            return (factory as Volo.Abp.Localization.AbpStringLocalizerFactory)?.CreateDefaultOrNull();
         }
     }
 }

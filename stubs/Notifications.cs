@@ -1,6 +1,6 @@
 // Stand-in for the notifications core: the user identifier that crowds list, and its empty module.
 using System;
-using Verto.Vcp.Modularity;
+using Volo.Abp.Modularity;
 
 namespace EvreVex.Vcp.Notifications
 {
@@ -14,7 +14,7 @@ namespace EvreVex.Vcp.Notifications
         }
     }
 
-    public class VcpNotificationsCoreModule : VcpModule
+    public class VcpNotificationsCoreModule : AbpModule
     {
     }
 }

@@ -7,17 +7,17 @@ using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using EvreVex.Vcp.Notifications;
-using Verto.Vcp.Localization;
-using Verto.Vcp.Modularity;
+using Volo.Abp.Localization;
+using Volo.Abp.Modularity;
 
 namespace EvreVex.Vcp.MessageService.Tests
 {
     [DependsOn(typeof(VcpMessageServiceAbstractionsModule))]
-    public class TestModule : VcpModule
+    public class TestModule : AbpModule
     {
         public override void PreConfigureServices(ServiceConfigurationContext context)
         {
-            context.Services.AddTransient<HandProvider>();
+            context.Services.AddTransient(_ => new HandProvider());
             context.Services.PreConfigure<VcpMessageServiceOptions>(options =>
                 options.Contributors.Add(typeof(HandProvider)));
         }

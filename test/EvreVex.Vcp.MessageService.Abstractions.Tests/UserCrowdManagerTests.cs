@@ -5,20 +5,23 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Verto.Vcp;
-using Verto.Vcp.Localization;
+using Volo.Abp;
+using Volo.Abp.Localization;
 using Xunit;
 
 namespace EvreVex.Vcp.MessageService.Tests
 {
     public class UserCrowdManagerTests
     {
-        private static ServiceProvider Start(Action<IServiceCollection>? configure = null)
+        private static IServiceProvider Start(Action<IServiceCollection>? configure = null)
         {
-            var services = new ServiceCollection();
-            services.AddApplication<TestModule>();
-            configure?.Invoke(services);
-            return services.BuildServiceProvider();
+            var application = AbpApplicationFactory.Create<TestModule>(options =>
+            {
+                options.UseAutofac();
+                configure?.Invoke(options.Services);
+            });
+            application.Initialize();
+            return application.ServiceProvider;
         }
 
         private static UserCrowdManager Manager() => Start().GetRequiredService<UserCrowdManager>();
@@ -88,7 +91,7 @@ namespace EvreVex.Vcp.MessageService.Tests
             var loggers = new CategoryLoggerProvider();
             var services = Start(x => x
                 .AddSingleton<ILoggerProvider>(loggers)
-                .Configure<VcpLocalizationOptions>(options => options.DefaultResourceType = typeof(TestResource)));
+                .Configure<AbpLocalizationOptions>(options => options.DefaultResourceType = typeof(TestResource)));
             var provider = services.GetRequiredService<TeamProvider>();
 
             Assert.Equal(typeof(DefaultResource).FullName, provider.PublicL["Hi"].SearchedLocation);
@@ -104,7 +107,7 @@ namespace EvreVex.Vcp.MessageService.Tests
             var provider = Start().GetRequiredService<TeamProvider>();
 
             provider.ClearLocalizationResource();
-            Assert.Throws<VcpException>(() => provider.PublicL);
+            Assert.Throws<AbpException>(() => provider.PublicL);
         }
     }
 }
