@@ -6,7 +6,6 @@ using Volo.Abp.Localization;
 using Volo.Abp.Modularity;
 using Volo.Abp.ObjectExtending;
 using Volo.Abp.Threading;
-using IUserCrowdProvider = EvreVex.Vcp.MessageService.IUserCrowdProvider;
 
 namespace EvreVex.Vcp.MessageService
 {
