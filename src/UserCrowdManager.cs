@@ -71,9 +71,7 @@ namespace EvreVex.Vcp.MessageService
                     // wrapped in a proxy.
                     var crowdProvider =
                         (IUserCrowdProvider)scope.ServiceProvider.GetRequiredService(crowdProviderInfo.userCrowdProviderType);
-                    var (totalCount, items) =
-                        await crowdProvider.GetListAsync(filter, skipCount, maxResultCount, sorting);
-                    return (totalCount, items);
+                    return await crowdProvider.GetListAsync(filter, skipCount, maxResultCount, sorting);
                 }
             }
         }
@@ -95,9 +93,7 @@ namespace EvreVex.Vcp.MessageService
                     var crowdProvider =
                         (IUserCrowdProvider)scope.ServiceProvider.GetRequiredService(crowdProviderInfo
                             .userCrowdProviderType);
-                    var (total, users) = await crowdProvider.GetUsersAsync(crowd, skipCount,
-                        maxResultCount);
-                    return (total, users);
+                    return await crowdProvider.GetUsersAsync(crowd, skipCount, maxResultCount);
                 }
             }
         }
