@@ -105,21 +105,21 @@ namespace EvreVex.Vcp.MessageService
             {
                 // Every contributor is resolved once, only to read its Name and DisplayName; the
                 // instances are dropped when the scope ends.
-                foreach (var clusterType in Options.Contributors
+                foreach (var crowdProvider in Options.Contributors
                     .Select(p => scope.ServiceProvider.GetRequiredService(p) as IUserCrowdProvider).ToList())
                 {
                     var cluster = new UserCrowdClusterInfo()
                     {
-                        Name = clusterType.Name,
-                        DisplayName = clusterType.DisplayName
+                        Name = crowdProvider.Name,
+                        DisplayName = crowdProvider.DisplayName
                     };
                     // The real type is stored so a later GetRequiredService call looks up the
                     // registered implementation rather than a proxy class.
-                    var realType = ProxyHelper.GetUnProxiedType(clusterType);
+                    var realType = ProxyHelper.GetUnProxiedType(crowdProvider);
 
                     // Providers sharing a Name overwrite one another; the last contributor in the
                     // list wins.
-                    userCrowdProviders[clusterType.Name] = (cluster, realType);
+                    userCrowdProviders[crowdProvider.Name] = (cluster, realType);
                 }
             }
 
