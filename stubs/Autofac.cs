@@ -28,7 +28,8 @@ namespace Microsoft.Extensions.DependencyInjection
         public ContainerBuilder CreateBuilder(IServiceCollection services)
         {
             var registrationActions = services.GetRegistrationActionList();
-            var moduleAssemblies = services.GetSingletonInstance<IModuleContainer>().Modules.Select(x => x.Assembly);
+            var moduleAssemblies = services.GetSingletonInstance<IModuleContainer>().Modules.Select(x => x.Assembly)
+                .ToHashSet();
             var builder = new ContainerBuilder();
             builder.ComponentRegistryBuilder.Registered += (_, args) =>
             {
