@@ -68,7 +68,6 @@ namespace Volo.Abp.Localization
         public override void ConfigureServices(ServiceConfigurationContext context)
         {
             context.Services.AddSingleton<IStringLocalizerFactory, AbpStringLocalizerFactory>();
-            context.Services.AddLocalization();
         }
     }
 }
